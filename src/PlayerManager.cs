@@ -13,6 +13,15 @@ public class  PlayerManager{
 
 	public List<Player> players { get; private set; }
 
+	public int playerCount {
+		get { return players.Count; }
+	}
+
+	/// Position of the player in move order, counting from 1
+	public int getIndexOf(Player player) {
+		return players.IndexOf(player) + 1;
+	}
+
 	public void createPlayers () {
 		// Set up of players
 		players = new List<Player>();

@@ -218,8 +218,7 @@ public class TileBehaviour : MonoBehaviour {
             context.unitManager.unitToMove.getTile(),
             this.gridManager.destTile,
             context.unitManager.unitToMove.owner,
-            mustEndMove: false,
-            checkFuelSupply: true);
+            includeImpassableIfHidden: true);
         // The path is built with fuel supply checked, and a null or unreachable path ends the move
         // silently.
         if (path == null || !path.canMoveTo) {

@@ -25,7 +25,7 @@ public class UnitBehaviour : MapItemBehaviour
 	public GameObject unitStrTxt;
 	public bool invisibleMove { get; private set; }
 	public bool doneMoving { get; private set; }
-	public UnitAIState aiState = UnitAIState.Idle;
+	public UnitAIState aiState;
 
 	public UnitBehaviour getUnit(){
 		return this;
