@@ -158,7 +158,7 @@ public class AIController {
 		List<UnitBehaviour> unitsInTownUB = new List<UnitBehaviour>(unitsInTown.Select(u => u.GetComponent<UnitBehaviour>()));
 		//Only use units which haven't been given any orders yet
 		unitsInTownUB.RemoveAll(u => u.aiState.currentOrder != UnitAIState.Order.DefendTown && u.aiState.currentOrder != UnitAIState.Order.None);
-		unitsInTownUB.Sort((a,b) => a.unitInfo.totalUnitStr().CompareTo(b.unitInfo.totalUnitStr())); // Try and defend with smaller defensive units first
+		unitsInTownUB.QuickSort((a,b) => a.unitInfo.totalUnitStr().CompareTo(b.unitInfo.totalUnitStr())); // Try and defend with smaller defensive units first
 		List<UnitBehaviour> unitsDefendingTown = getUnitsWithOrder(UnitAIState.Order.DefendTown,town.gameObject);
 		// A single existing defender becomes the merge target; with none, the first unit used
 		// takes the DefendTown order.
@@ -346,7 +346,7 @@ public class AIController {
 			ownedTownsScore[town] = totalTownScore;
 		}
 		// Descending score, so the highest-valued towns get reinforced first in later phases.
-		ownedTownsByValue.Sort((a,b) => {
+		ownedTownsByValue.QuickSort((a,b) => {
 			return ownedTownsScore[b].CompareTo(ownedTownsScore[a]);
 		});
 	}
@@ -385,7 +385,7 @@ public class AIController {
 					continue;
 				}
                 // Sort by closeness
-                unitsNearby.Sort((a, b) =>
+                unitsNearby.QuickSort((a, b) =>
                                            a.getTile().distanceTo(mi.getTile()).CompareTo((b.getTile().distanceTo(mi.getTile())))
                 );
                 Path<Tile> path = unitsNearby[0].aiState.pathTo(mi.getTile());
@@ -433,7 +433,7 @@ public class AIController {
 			
 		}
 		targetsToSeek = targetScores.Keys.ToList();
-		targetsToSeek.Sort((a,b) => { return targetScores[b].CompareTo(targetScores[a]); });
+		targetsToSeek.QuickSort((a,b) => { return targetScores[b].CompareTo(targetScores[a]); });
 
 	}
 	
@@ -731,7 +731,7 @@ public class AIController {
 	}
 	
 	void sortUnitsByClosestToTarget(Tile target, List<UnitBehaviour> units) {
-		units.Sort((a,b) => {
+		units.QuickSort((a,b) => {
 			Path<Tile> pathA = a.aiState.pathTo(target);
 			Path<Tile> pathB = b.aiState.pathTo(target);
 			if (pathA == null && pathB == null) {
@@ -785,7 +785,7 @@ public class AIController {
         unitCombos.RemoveAll(c => c.Count <= 1); //need 2 for a merge
         unitCombos.RemoveAll(c => shouldAttack(c.Sum(u => u.unitInfo.totalUnitStr()),enemyUnit.unitInfo.totalUnitStr()) == false); //need combined move to overcome the target
         // Strongest combinations are tried first; the first with a valid merge point wins.
-        unitCombos.Sort((a,b) => {
+        unitCombos.QuickSort((a,b) => {
             int aStr = b.Sum(u => u.unitInfo.totalUnitStr());
             return aStr.CompareTo(a.Sum(u => u.unitInfo.totalUnitStr()));
         });

@@ -49,4 +49,47 @@ public static class ListExtensions
         }
         return combos;
     }
+
+    /// <summary>
+    /// Sorts in place with a plain quicksort (middle pivot), the sort of the runtime the game was
+    /// written for. The order it leaves equal items in decides the AI's and the bounce's choices
+    /// between equal candidates; List.Sort on another runtime leaves them in another order.
+    /// </summary>
+    public static void QuickSort<T>(this List<T> list, System.Comparison<T> comparison)
+    {
+        quickSort(list, 0, list.Count - 1, comparison);
+    }
+
+    private static void quickSort<T>(List<T> list, int low0, int high0, System.Comparison<T> comparison)
+    {
+        if (low0 >= high0)
+        {
+            return;
+        }
+        int low = low0;
+        int high = high0;
+        T pivot = list[low + (high - low) / 2];
+        while (true)
+        {
+            while (low < high0 && comparison(list[low], pivot) < 0)
+            {
+                low++;
+            }
+            while (high > low0 && comparison(pivot, list[high]) < 0)
+            {
+                high--;
+            }
+            if (low > high)
+            {
+                break;
+            }
+            T tmp = list[low];
+            list[low] = list[high];
+            list[high] = tmp;
+            low++;
+            high--;
+        }
+        quickSort(list, low0, high, comparison);
+        quickSort(list, low, high0, comparison);
+    }
 }

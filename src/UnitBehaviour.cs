@@ -271,7 +271,7 @@ public class UnitBehaviour : MapItemBehaviour
 		List<Tile> nearby = context.gridManager.getPointsNear (nextToBounce, 3);
 		// Candidates are ordered nearest to the lost battle first, so the retreat stays as short
 		// as possible.
-		nearby.Sort (delegate(Tile a, Tile b) {
+		nearby.QuickSort (delegate(Tile a, Tile b) {
 			// Get closest to tile we'd be attacking
 			return a.distanceTo (curDestTile).CompareTo (b.distanceTo (curDestTile));
 		});

@@ -188,7 +188,8 @@ namespace UnityEngine
                     continue;
                 }
                 if (!co.owner || !co.owner.gameObject.activeInHierarchy) {
-                    co.done = true;
+                    // Stopped, not finished: a coroutine waiting on it never resumes, as in Unity.
+                    coroutines.Remove(co);
                 }
                 else if (co.ready) {
                     co.step();
