@@ -125,7 +125,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+
+        public static void InitState(int seed) => rng = new System.Random(seed);
 
         /// <summary>Max exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

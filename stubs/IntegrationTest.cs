@@ -32,6 +32,8 @@ namespace IntegrationTest
         public static string Run(Type check)
         {
             EngineLoop.Reset();
+            // Dice, recruits and map rolls are the same every run, so a check's outcome repeats.
+            UnityEngine.Random.InitState(0);
             passed = false;
             failure = null;
             Application.logMessageReceived += onLog;
