@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -14,9 +12,7 @@ public class InGameChecks
 {
     static InGameChecks()
     {
-        var dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dataPath);
-        SceneSetup.register();
+        Play.init();
     }
 
     public static IEnumerable<object[]> checks() =>
