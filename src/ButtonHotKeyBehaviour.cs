@@ -18,7 +18,7 @@ public class ButtonHotKeyBehaviour : MonoBehaviour {
 
         var regex = new Regex("(" + hotKey + ")", RegexOptions.IgnoreCase);
         
-        button.GetComponentInChildren<Text>().text = label;
+        button.GetComponentInChildren<Text>().text = regex.Replace(label, "<b>$1</b>", 1);
 
 
 

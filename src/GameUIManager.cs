@@ -316,6 +316,7 @@ public class GameUIManager : BaseUIManager {
               }
             }
         }
+        cameraComp.orthographicSize = Mathf.Clamp(cameraComp.orthographicSize, 2, 10);
 
     }
 

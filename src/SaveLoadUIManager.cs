@@ -56,6 +56,8 @@ public class SaveLoadUIManager: BaseUIManager
 
     static string canvasName = "SaveLoadPanel";
 
+    Action confirmAction, cancelAction;
+
     public SaveLoadUIManager() : base(
             canvasName, panelNames, dynamicTxtNames, buttonNames, sliderNames, dropDownNames, toggleNames, inputFieldNames, imageNames
             ) {
@@ -65,18 +67,7 @@ public class SaveLoadUIManager: BaseUIManager
             this.hide("SettingsPanel");
         });
 
-    }
-
-    /// <summary>
-    /// Both buttons hide the panel before running their action, so an action may open the dialog
-    /// again.
-    /// </summary>
-    public void showConfirmationDialog(string title, string message, Action confirmAction, Action cancelAction)
-    {
-        this.setText("ConfirmTitleTxt", title);
-        this.setText("ConfirmTxt", message);
-        // Listeners are added again on each call; whether earlier ones stay attached depends on
-        // addButtonListener.
+        // The confirm buttons are wired once too; each dialog only sets the actions they run.
         this.addButtonListener("ConfirmYesBtn", () =>
         {
             this.hide("ConfirmPanel");
@@ -89,6 +80,18 @@ public class SaveLoadUIManager: BaseUIManager
             cancelAction();
         });
 
+    }
+
+    /// <summary>
+    /// Both buttons hide the panel before running their action, so an action may open the dialog
+    /// again.
+    /// </summary>
+    public void showConfirmationDialog(string title, string message, Action confirmAction, Action cancelAction)
+    {
+        this.setText("ConfirmTitleTxt", title);
+        this.setText("ConfirmTxt", message);
+        this.confirmAction = confirmAction;
+        this.cancelAction = cancelAction;
         this.show("ConfirmPanel");
     }
 }

@@ -219,8 +219,8 @@ public class TileBehaviour : MonoBehaviour {
             this.gridManager.destTile,
             context.unitManager.unitToMove.owner,
             includeImpassableIfHidden: true);
-        // The path is built with fuel supply checked, and a null or unreachable path ends the move
-        // silently.
+        // The path follows the preview's rules (hidden impassable tiles allowed), and a null or
+        // unreachable path ends the move silently.
         if (path == null || !path.canMoveTo) {
             return;
         }

@@ -199,9 +199,8 @@ public class TownManager
                     continue;
                 }
 
-                List<Tile> oAllowedTiles = allowedTiles.FindAll(t => !t.isBlocked());
-                // As written, p's list and every other player's list come from the same filter of
-                // allowedTiles, so this removes every tile from p's list.
+                // Tiles where o's own later fair towns may go are left to o.
+                List<Tile> oAllowedTiles = this.getAllowedTilesForFairTown(o.startTile.tile, Config.fairTownTurnMinFrom, Config.fairTownTurnMaxFrom, allowedTiles) ?? new List<Tile>();
                 pAllowedTiles.RemoveAll(t => oAllowedTiles.Contains(t));
             }
 
@@ -264,14 +263,14 @@ public class TownManager
 
     /// <summary>
     /// Widens the reach by one turn (10 move points) until some allowed tile is reachable, up to
-    /// turn 4. Tiles reachable within the minimum turns are then dropped. Returns null rather than
+    /// turn 5. Tiles reachable within the minimum turns are then dropped. Returns null rather than
     /// an empty list.
     /// </summary>
     private List<Tile> getAllowedTilesForFairTown(Tile originTownTile, int minTurnsFormOrigin, int targetTurnsFromOrigin, List<Tile> allowedTiles)
     {
         List<Tile> filteredTiles = new List<Tile>();
 
-        for (; targetTurnsFromOrigin < 5; targetTurnsFromOrigin++)
+        for (; targetTurnsFromOrigin <= 5; targetTurnsFromOrigin++)
         {
             filteredTiles = this.context.gridManager.getMovesAllowed(originTownTile, targetTurnsFromOrigin * 10, null, true);
             filteredTiles.RemoveAll(t => !allowedTiles.Contains(t));

@@ -406,6 +406,7 @@ public class UnitBehaviour : MapItemBehaviour
 		Vector3 theScale = this.GetComponent<Transform> ().localScale;
 		theScale.x *= -1;
 		this.GetComponent<Transform> ().localScale = theScale;
+		unitInfo.facingRight = theScale.x > 0;
 	}
 
 	public void updateUnitDisplay () {

@@ -173,6 +173,9 @@ namespace UnityEngine
         /// then time advances and the frame's input is cleared.</summary>
         public static void RunFrame()
         {
+            // Destroys asked for between frames (typed input) take effect before the loads they
+            // came with, as they would at the end of the frame Unity handled the input in.
+            destroyPending();
             loadScenes();
             behaviours.RemoveAll(mb => mb.destroyed);
             foreach (MonoBehaviour mb in behaviours.ToList()) {
@@ -196,13 +199,18 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(co => co.done);
+            destroyPending();
+            frameCount++;
+            Input.clear();
+        }
+
+        static void destroyPending()
+        {
             while (pendingDestroy.Count > 0) {
                 var list = pendingDestroy.ToList();
                 pendingDestroy.Clear();
                 list.ForEach(destroyNow);
             }
-            frameCount++;
-            Input.clear();
         }
 
         /// <summary>At least one frame, then frames while coroutines run, scenes wait to load or
