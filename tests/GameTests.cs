@@ -23,8 +23,6 @@ public class GameTests
     static float[] camera(string shown) =>
         shown.Substring(shown.LastIndexOf("camera: ") + 8).Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
 
-    static void seen(string shown, params string[] lines) => Array.ForEach(lines, line => Assert.Contains(line, shown));
-
     // End Turn recruits, restores moves, removes merged units, tells and scores the turn; held towns move to Archers, then Cavalry.
     [Fact]
     public void newTurn()
@@ -35,7 +33,7 @@ public class GameTests
         var shown = Play.run("click EndTurnBtn\nclick SelNextUnitBtn\nshow");
         Assert.False(units[1]);
         Assert.True(player(1).totalTroopStrength() > 50);
-        seen(shown, "UnitInfoMovesTxt: 10", "MessageTxt: Turn <b>2</b> begins", "NewTurnAudioSource", "P1TroopsTxt: " + player(1).totalTroopStrength());
+        Play.seen(shown, "UnitInfoMovesTxt: 10", "MessageTxt: Turn <b>2</b> begins", "NewTurnAudioSource", "P1TroopsTxt: " + player(1).totalTroopStrength());
         var town = player(1).startTown.townInfo;
         foreach (var (type, heldFor) in new[] { ("Archers", 5), ("Cavalry", 10) })
         {
@@ -50,7 +48,7 @@ public class GameTests
                 shown = Play.run("click EndTurnBtn\nshow");
             }
             Assert.Equal(type, town.recruiting);
-            seen(shown, "MessageTxt: " + town.name + " is now recruiting " + type);
+            Play.seen(shown, "MessageTxt: " + town.name + " is now recruiting " + type);
         }
     }
 
@@ -59,14 +57,14 @@ public class GameTests
     public void alliances()
     {
         start(fourPlayers + "click StartGameBtn");
-        seen(Play.run("click AlliancesBtn\nclick P3AllianceBtn\nshow"), "P3AllianceTxt: Alliance Request Sent", "P3AllianceBtnTxt: Cancel Request");
-        seen(Play.run("click P3AllianceBtn\nshow"), "P3AllianceTxt: No Alliance", "P3AllianceBtnTxt: Request Alliance");
-        seen(Play.run("click P3AllianceBtn\nclick CloseAllianceBtn\nclick EndTurnBtn\nclick AlliancesBtn\nshow"),
+        Play.seen(Play.run("click AlliancesBtn\nclick P3AllianceBtn\nshow"), "P3AllianceTxt: Alliance Request Sent", "P3AllianceBtnTxt: Cancel Request");
+        Play.seen(Play.run("click P3AllianceBtn\nshow"), "P3AllianceTxt: No Alliance", "P3AllianceBtnTxt: Request Alliance");
+        Play.seen(Play.run("click P3AllianceBtn\nclick CloseAllianceBtn\nclick EndTurnBtn\nclick AlliancesBtn\nshow"),
              player(3).colouredName() + " accepted our alliance request", "P3AllianceTxt: Alliance Agreed", "P3AllianceBtnTxt: Cancel Alliance");
-        seen(Play.run("click P3AllianceBtn\nshow"), "P3AllianceTxt: Requests Alliance", "P3AllianceBtnTxt: Accept Request");
-        seen(Play.run("click CloseAllianceBtn\nclick EndTurnBtn\nclick AlliancesBtn\nshow"), "P3AllianceTxt: No Alliance",
+        Play.seen(Play.run("click P3AllianceBtn\nshow"), "P3AllianceTxt: Requests Alliance", "P3AllianceBtnTxt: Accept Request");
+        Play.seen(Play.run("click CloseAllianceBtn\nclick EndTurnBtn\nclick AlliancesBtn\nshow"), "P3AllianceTxt: No Alliance",
              player(4).colouredName() + " sent an alliance request to " + player(1).name, "P4AllianceTxt: Requests Alliance", "P4AllianceBtnTxt: Accept Request");
-        seen(Play.run("click P4AllianceBtn\nshow"), "P4AllianceTxt: Alliance Agreed");
+        Play.seen(Play.run("click P4AllianceBtn\nshow"), "P4AllianceTxt: Alliance Agreed");
 
         start(fourPlayers + "set AIAlliesToggle on\nclick StartGameBtn");
         var ai = Context.instance.playerManager.getAIPlayers();
@@ -89,7 +87,7 @@ public class GameTests
         foreach (Transform entry in entries)
         {
             var text = entry.GetComponentInChildren<Text>().text;
-            seen(shown, "MessageTxt: " + text);
+            Play.seen(shown, "MessageTxt: " + text);
             Assert.Equal(kinds.First(kind => text.Contains(kind.Item1)).Item2, icon(entry));
         }
         Assert.Equal(kinds.Length, entries.Select(icon).Distinct().Count());
@@ -117,7 +115,7 @@ public class GameTests
     public void hotKey()
     {
         var shown = start(newGame + "click SelNextUnitBtn\nclick HelpBtn\nkey q\nshow");
-        seen(shown, "QuickSplitBtnTxt: <b>Q</b>uick Split");
+        Play.seen(shown, "QuickSplitBtnTxt: <b>Q</b>uick Split");
         Assert.Single(Context.instance.unitManager.getUnitsForPlayer(player(1)));
         Play.run("click HelpCloseBtn\nkey q");
         Assert.Equal(2, Context.instance.unitManager.getUnitsForPlayer(player(1)).Count);

@@ -25,7 +25,7 @@ public class MenuTests : IDisposable
     static void seen(string shown, string unseen, params string[] lines)
     {
         Assert.DoesNotContain(unseen, shown);
-        Array.ForEach(lines, line => Assert.Contains(line, shown));
+        Play.seen(shown, lines);
     }
 
     // Credits open, link and close; Settings replaces the menu until closed; Quit quits; New Game shows its panel.

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 /// <summary>
 /// Starts the program afresh in this process, as its Main does, and plays typed commands through
@@ -35,4 +36,7 @@ public static class Play
         ConsoleDevice.Run(new StringReader(commands), output);
         return output.ToString();
     }
+
+    /// <summary>Asserts that each line is in what a command printed.</summary>
+    public static void seen(string shown, params string[] lines) => Array.ForEach(lines, line => Assert.Contains(line, shown));
 }
