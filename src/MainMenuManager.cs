@@ -18,6 +18,7 @@ public class MainMenuManager : MonoBehaviour
         {
             PlayerPrefs.SetFloat("AIMoveSpeed", 0.33f);
         }
+        AudioListener.volume = PlayerPrefs.GetFloat("SFXVolume", 1);
         
     }
 

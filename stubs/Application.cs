@@ -100,19 +100,23 @@ namespace UnityEngine
             fullScreen = fullscreen;
         }
 
-        internal static void reset() => SetResolution(1024, 768, false);
+        /// <summary>As a player starts: from the stored screen settings where there are any.</summary>
+        internal static void reset() => SetResolution(PlayerPrefs.GetInt("Screenmanager Resolution Width", 1024),
+            PlayerPrefs.GetInt("Screenmanager Resolution Height", 768), PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode") == 1);
 
         static Screen() => reset();
     }
 
     public static class QualitySettings
     {
-        static int level = 3;
+        static int level;
 
         public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) => level = index;
-        internal static void reset() => level = 3;
+        internal static void reset() => level = PlayerPrefs.GetInt("UnityGraphicsQuality", 3);
+
+        static QualitySettings() => reset();
     }
 
     /// <summary>Simulated time: a fixed step a frame.</summary>

@@ -1,12 +1,17 @@
 // Stand-in for the Unity engine: AudioSource (playing prints its object's name to the device's
-// output) and AudioListener.
+// output, unless the volume is 0) and AudioListener.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
     {
         public bool playOnAwake { get; set; } = true;
 
-        public void Play() => ConsoleDevice.output.WriteLine(gameObject.name);
+        public void Play()
+        {
+            if (AudioListener.volume > 0) {
+                ConsoleDevice.output.WriteLine(gameObject.name);
+            }
+        }
     }
 
     public static class AudioListener

@@ -99,8 +99,12 @@ namespace UnityEngine
         static void mouseMessage(GameObject go, string message) =>
             go.GetComponents<MonoBehaviour>().ToList().ForEach(mb => EngineLoop.send(mb, message));
 
+        /// <summary>A control the player cannot touch refuses, as a hidden one does.</summary>
         static void set(GameObject go, string value)
         {
+            if (go.GetComponent<Selectable>() is Selectable control && !control.interactable) {
+                throw new ArgumentException("not interactable " + go.name);
+            }
             try {
                 if (go.GetComponent<Slider>() is Slider slider) {
                     slider.value = float.Parse(value, CultureInfo.InvariantCulture);

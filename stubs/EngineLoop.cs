@@ -176,6 +176,7 @@ namespace UnityEngine
             // Destroys asked for between frames (typed input) take effect before the loads they
             // came with, as they would at the end of the frame Unity handled the input in.
             destroyPending();
+            Transform.moved = false;
             loadScenes();
             behaviours.RemoveAll(mb => mb.destroyed);
             foreach (MonoBehaviour mb in behaviours.ToList()) {
@@ -213,14 +214,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>At least one frame, then frames while coroutines run, scenes wait to load or
-        /// behaviours wait to start (at most 100000).</summary>
+        /// <summary>At least one frame, then frames while coroutines run, scenes wait to load,
+        /// behaviours wait to start or an object moved in the last frame (at most 100000).</summary>
         public static void RunUntilIdle()
         {
             int frames = 0;
             do {
                 RunFrame();
-            } while (++frames < 100000 && !quitRequested && (coroutines.Count > 0 || pendingLoads.Count > 0 || startsPending));
+            } while (++frames < 100000 && !quitRequested && (coroutines.Count > 0 || pendingLoads.Count > 0 || startsPending || Transform.moved));
         }
 
         /// <summary>Destroys every scene object (without messages), drops pending loads and resets

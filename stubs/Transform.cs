@@ -12,7 +12,19 @@ namespace UnityEngine
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get; set; }
+        Vector3 local;
+
+        /// <summary>Whether any object's position changed since the last frame began.</summary>
+        internal static bool moved;
+
+        public Vector3 localPosition
+        {
+            get => local;
+            set {
+                moved |= value != local;
+                local = value;
+            }
+        }
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 position

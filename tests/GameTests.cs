@@ -144,7 +144,7 @@ public class GameTests
         {
             bool right = dest.getWorldCoord().x > unit.transform.position.x;
             var name = Context.instance.gridManager.getTileFromMovementTile(dest).name;
-            Play.run("click " + unit.getLocation().name + "\nhover " + name + "\nclick " + name + "\nwait 100");
+            Play.run("click " + unit.getLocation().name + "\nhover " + name + "\nclick " + name);
             Assert.Equal(dest, unit.getTile());
             Assert.Equal(right, unit.unitInfo.facingRight);
             Assert.Equal(right, unit.transform.localScale.x > 0);

@@ -65,7 +65,7 @@ public class SaveLoadTests
         Assert.Contains("LoadGameNameTxt: older", Play.run("click MainMenuBtn\nclick BackBtn\nclick LoadGameBtn\nshow\n"));
     }
 
-    // Job 9: each settings control stores its value; the name renames the human in the game.
+    // Job 9: each settings control stores its value and comes back at the next start; the name renames the human in the game.
     [Fact]
     public void settingsStoreTheirValuesAndRenameThePlayer()
     {
@@ -85,6 +85,9 @@ public class SaveLoadTests
         Assert.Equal(0.9f, PlayerPrefs.GetFloat("AIMoveSpeed"));
         Assert.Equal("Bob", PlayerPrefs.GetString("playerName"));
         Assert.Equal("Bob", Context.instance.playerManager.getCurrentPlayer().name);
+        Play.seen(Play.start("click SettingsBtn\nshow"), "ResolutionDropDown: 3", "QualityDropDown: 1", "FullScreenToggle: on", "SFXVolumeSlider: 0.5");
+        File.Delete(Path.Combine(Application.persistentDataPath, "playerprefs.json"));
+        EngineLoop.Reset();
     }
 
     // Job 13: every sound the game plays is in the sound scene; playSounds false silences them.
