@@ -25,6 +25,12 @@ public static class Combat
         var victor = (unit1Losses > unit2Losses) ? unit1 : unit2;
         var vanquished = (unit1 == victor) ? unit2 : unit1;
 
+        // The side with fewer losses always keeps at least one troop; only the other side can be wiped out.
+        if (vanquished == unit1)
+            unit1Losses = System.Math.Min(unit1Losses, unit1.unitInfo.totalUnitStr() - 1);
+        else
+            unit2Losses = System.Math.Min(unit2Losses, unit2.unitInfo.totalUnitStr() - 1);
+
         bool victorWipedOut = false;
         if (unit2 == victor && unit2Losses >= unit2.unitInfo.totalUnitStr())
             victorWipedOut = true;

@@ -86,8 +86,19 @@ public class Player
         return context.unitManager.getEnemyUnits(this).Sum(u => u.unitInfo.totalUnitStr());
     }
 
+    /// <summary>
+    /// Numbers on from the highest army number given or held by the player's units, so names
+    /// stay unique after a load.
+    /// </summary>
     public string getNextUnitName()
     {
+        foreach (UnitBehaviour unit in context.unitManager.getUnitsForPlayer(this))
+        {
+            if (int.TryParse(unit.unitInfo.name.Replace("Army ", ""), out int number))
+            {
+                unitsNamed = Math.Max(unitsNamed, number);
+            }
+        }
         unitsNamed++;
         return "Army " + unitsNamed;
     }

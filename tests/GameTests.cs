@@ -121,6 +121,20 @@ public class GameTests
         Assert.Equal(2, Context.instance.unitManager.getUnitsForPlayer(player(1)).Count);
     }
 
+    // Combat empties only the side with more losses, even when the tie-break's loss falls on the other.
+    [Fact]
+    public void combatKeepsATroopOnTheSideWithFewerLosses()
+    {
+        start(newGame);
+        var (attacker, defender) = (Context.instance.unitManager.getUnitsForPlayer(player(1))[0], Context.instance.unitManager.getUnitsForPlayer(player(2))[0]);
+        attacker.unitInfo.unitNumbers = new() { { "Infantry", 1 } };
+        defender.unitInfo.unitNumbers = new() { { "Infantry", 3 } };
+        RNG.fakeRng = new[] { 10, 8, 2 };
+        var result = Combat.execute(attacker, defender);
+        RNG.resetFakeRng();
+        Assert.Equal((1, 1, defender, false), (attacker.unitInfo.totalUnitStr(), defender.unitInfo.totalUnitStr(), result.loser, result.loserDestroyed));
+    }
+
     // The selection ring shows each of its sprites in turn.
     [Fact]
     public void selectionRingCycles()

@@ -103,7 +103,7 @@ public class SaveLoadTests
         Assert.DoesNotContain("AudioSource", Play.run("click EndTurnBtn\n"));
     }
 
-    // Round trip: new game, save, main menu, load from its list; units, towns, turn, fog and camera come back.
+    // Round trip: new game, save, main menu, load from its list; units, towns, turn, fog and camera come back; army names go on.
     [Fact]
     public void savedGameLoadsFromTheMainMenu()
     {
@@ -115,5 +115,8 @@ public class SaveLoadTests
         Assert.NotSame(before, Context.instance);
         Assert.Equal(saved, state());
         Assert.EndsWith(camera, shown.TrimEnd());
+        Play.run("click SelNextUnitBtn\nclick QuickSplitBtn\n");
+        var names = Context.instance.unitManager.getUnitsForPlayer(Context.instance.playerManager.getCurrentPlayer()).Select(u => u.unitInfo.name);
+        Assert.Equal(new[] { "Army 1", "Army 2" }, names);
     }
 }
