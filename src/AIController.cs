@@ -167,6 +167,8 @@ public class AIController {
 		int defence = calculateDefenceInTown(town);
 		// Calculate additional defence requirement
 		int remainingDefenceRequired = defReq- defence;
+		// Current and inbound defence may already meet the requirement; then no unit is committed.
+		if (remainingDefenceRequired <= 0) { return; }
 
 		// Add units to defence
 		foreach (UnitBehaviour aiUnit in unitsInTownUB) {

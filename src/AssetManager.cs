@@ -46,7 +46,7 @@ public class AssetManager : MonoBehaviour
         if (unitSprites == null || unitSprites.Length == 0)
             throw new Exception("unitSprites has not been initialized");
 
-        var ret = unitSprites.First(s => s.name == spriteName);
+        var ret = unitSprites.FirstOrDefault(s => s.name == spriteName);
         if (ret == null)
             throw new Exception("No such unit image: " + spriteName);
 
@@ -63,7 +63,7 @@ public class AssetManager : MonoBehaviour
         if (townSprites == null || townSprites.Length == 0)
             throw new Exception("townSprites has not been initialized");
 
-        var ret = townSprites.First(s => s.name == spriteName);
+        var ret = townSprites.FirstOrDefault(s => s.name == spriteName);
         if (ret == null)
             throw new Exception("No such town image: " + spriteName);
         
@@ -76,7 +76,7 @@ public class AssetManager : MonoBehaviour
         if (messageIconMap.ContainsKey(type.ToString()))
             return messageIconMap[type.ToString()];
 
-        var ret = messageIcons.First(m => m.name == type.ToString());
+        var ret = messageIcons.FirstOrDefault(m => m.name == type.ToString());
         if (ret == null)
             throw new Exception("No such notify icon: " + type.ToString());
 

@@ -346,6 +346,11 @@ public class GridManager
             {
                 break;
             }
+            // Stop when no tile the picks below can reach is free and unblocked any more.
+            if (!board.Values.Any(t => t.moveCost == null && !blockedPoints.Contains(t) && t.X + t.Y / 2 < context.MapWidth - 1 && t.Y < context.MapHeight - 1))
+            {
+                break;
+            }
 
             int rand_idx_x = UnityEngine.Random.Range(0, context.MapWidth - 1);
             int rand_idx_y = UnityEngine.Random.Range(0, context.MapHeight - 1);

@@ -75,9 +75,11 @@ public class LoadGameBehaviour : UIManagedPanel
     private void loadGame(string gameName)
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(gameName, FileMode.Open);
-        SaveGame saveGame = (SaveGame)bf.Deserialize(file);
-        file.Close();
+        bf.Binder = new SaveGame.TypeBinder();
+        SaveGame saveGame;
+        using (FileStream file = File.Open(gameName, FileMode.Open)) {
+            saveGame = (SaveGame)bf.Deserialize(file);
+        }
         saveGame.set = true;
         
         Logging.Log("Loading Game...");

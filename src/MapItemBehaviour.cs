@@ -81,7 +81,7 @@ public class MapItemBehaviour : MonoBehaviour {
         {
             GameObject cur = context.gridManager.getTileFromMovementTile(nextTile);
             if (cur == null)
-                return;
+                continue;
             cur.GetComponent<TileBehaviour>().show(owner);
             cur.GetComponent<TileBehaviour>().setSighted(this, true);
         }

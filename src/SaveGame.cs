@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
 
 /// <summary>
 /// A saved game, written and read with BinaryFormatter. Map, town and unit points are grid
@@ -27,4 +29,34 @@ public class SaveGame
     // Tiles hidden from the player whose turn it was.
     public List<Point> hiddenTiles;
     public SerializableVector3 cameraPos;
+
+    /// <summary>
+    /// Binds only the types a SaveGame is made of (its own classes, primitives, strings, and the
+    /// lists, dictionaries and comparers that hold them), so a save file can't make the formatter
+    /// build any other type.
+    /// </summary>
+    public class TypeBinder : SerializationBinder
+    {
+        static readonly Type[] saveTypes = { typeof(SaveGame), typeof(PlayerData), typeof(PlayerData.ColorData), typeof(Point), typeof(TownInfo),
+            typeof(UnitInfo), typeof(SerializableVector3), typeof(GameConf.Tileset), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), typeof(Nullable<>) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !allowed(type)) {
+                throw new SerializationException("Not a save game type: " + typeName);
+            }
+            return type;
+        }
+
+        static bool allowed(Type type)
+        {
+            if (type.IsArray) {
+                return allowed(type.GetElementType());
+            }
+            Type definition = type.IsGenericType ? type.GetGenericTypeDefinition() : type;
+            bool comparer = definition.BaseType != null && definition.BaseType.IsGenericType && definition.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>);
+            return type.IsPrimitive || type == typeof(string) || (saveTypes.Contains(definition) || comparer) && type.GetGenericArguments().All(allowed);
+        }
+    }
 }

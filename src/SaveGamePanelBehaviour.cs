@@ -81,9 +81,9 @@ public class SaveGamePanelBehaviour : UIManagedPanel {
 		BinaryFormatter bf = new BinaryFormatter();
 		// File.Create overwrites an existing file, which is why doSaveGame asks for confirmation
 		// first.
-		FileStream file = File.Create(ProjectConstants.saveGameDir + saveGameName);
-		bf.Serialize(file, save);
-		file.Close();
+		using(FileStream file = File.Create(ProjectConstants.saveGameDir + saveGameName)) {
+			bf.Serialize(file, save);
+		}
 		uiManager.hide("SaveGamePanel");
 		if(postSaveAction != null) {
 			// Called only after the file is written and the panel is hidden.

@@ -15,9 +15,8 @@ public class TestMergeUnit : TestStdIntBase {
 			setup = delegate() {
 				unit1 = createPlayerUnit(1, 1, "Infantry");
 				unit2 = createPlayerUnit(1, 4, "Archers");
-				// This holds the unit's own dictionary, not a copy, so adding Archers also writes
-				// into unit1's numbers.
-				expectedUnitNumbers = unit1.GetComponent<UnitBehaviour>().unitInfo.unitNumbers;
+				// A copy of unit1's numbers, so adding Archers leaves the unit itself as it is.
+				expectedUnitNumbers = new Dictionary<string, int>(unit1.GetComponent<UnitBehaviour>().unitInfo.unitNumbers);
 				expectedUnitNumbers["Archers"] = unit2.GetComponent<UnitBehaviour>().unitInfo.unitNumbers["Archers"];
 				
 				Path<Tile> path = PathFinder.FindPath(unit1.GetComponent<UnitBehaviour>().getTile(), unit2.GetComponent<UnitBehaviour>().getTile(), null, null);

@@ -29,12 +29,13 @@ public class TestSaveLoadBase : TestIntBase
 		// to end with one.
 		string filePath = ProjectConstants.saveGameDir + saveGameName;
 		BinaryFormatter bf = new BinaryFormatter ();
-		FileStream file;
+		bf.Binder = new SaveGame.TypeBinder ();
+		SaveGame gameToLoad;
 		// FileMode.Open throws if the file is missing, so a save step has to have written
 		// saveGameName before this runs.
-		file = File.Open (filePath, FileMode.Open);
-		SaveGame gameToLoad = (SaveGame) bf.Deserialize(file);
-		file.Close ();
+		using (FileStream file = File.Open (filePath, FileMode.Open)) {
+			gameToLoad = (SaveGame) bf.Deserialize(file);
+		}
 		// The flag goes on before the game is handed to GameConf, so scene "1" can see there is a
 		// game to restore when it loads.
 		gameToLoad.set = true;

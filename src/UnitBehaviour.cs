@@ -349,10 +349,9 @@ public class UnitBehaviour : MapItemBehaviour
 				// by the type's value. With 300 losses over 3 types and a value of 10, 10 are lost
 				// from that type.
 				int lostFromType = (int)Math.Round (losses / divValue / spawnFromType, 0);
-				// Keys are visited in reverse order, so once a share rounds below one the loop
-				// stops for this pass instead of skipping that type.
+				// A type whose share rounds below one is skipped, and the others still take theirs.
 				if (lostFromType < 1) { // No point, fairly negligible. Do others instead
-					break;
+					continue;
 				}
 				if (unitInfo.unitNumbers [type] <= lostFromType) {
 					// Don't kill final unit with high-value previous loss, just avoid removing key at all

@@ -133,6 +133,27 @@ public class GameTests
         var result = Combat.execute(attacker, defender);
         RNG.resetFakeRng();
         Assert.Equal((1, 1, defender, false), (attacker.unitInfo.totalUnitStr(), defender.unitInfo.totalUnitStr(), result.loser, result.loserDestroyed));
+        // Losses reach every troop type, also when a dearer type's share rounds to none.
+        attacker.unitInfo.unitNumbers = new() { { "Infantry", 10 }, { "Cavalry", 10 } };
+        attacker.applyLosses(2);
+        Assert.Equal(39, attacker.unitInfo.totalUnitStr());
+    }
+
+    // An AI town whose defender already meets its need takes no other unit into its defence.
+    [Fact]
+    public void aiDefenceTakesNoUnitWhenTheTownIsHeld()
+    {
+        start(newGame);
+        var units = Context.instance.unitManager;
+        var town = player(2).startTown;
+        var kept = units.getUnitsForPlayer(player(2))[0];
+        var defender = units.createNewUnitWithNumbers(town.getLocation(), player(2), new() { { "Infantry", 30 } }).GetComponent<UnitBehaviour>();
+        kept.setMovesRemaining(0);
+        defender.setMovesRemaining(0);
+        var near = town.getTile().Neighbours.First();
+        units.createNewUnitWithNumbers(Context.instance.gridManager.getTileFromMovementTile(near), player(1), new() { { "Infantry", 20 } });
+        Play.run("click EndTurnBtn");
+        Assert.True(kept);
     }
 
     // The selection ring shows each of its sprites in turn.

@@ -118,5 +118,9 @@ public class SaveLoadTests
         Play.run("click SelNextUnitBtn\nclick QuickSplitBtn\n");
         var names = Context.instance.unitManager.getUnitsForPlayer(Context.instance.playerManager.getCurrentPlayer()).Select(u => u.unitInfo.name);
         Assert.Equal(new[] { "Army 1", "Army 2" }, names);
+        // A save that can't be read stays unloaded and can be saved over.
+        File.WriteAllText(dir + "trip", "not a save");
+        Play.run("click MainMenuBtn\nclick LoadGameBtn\nclick LoadGameLoadBtn_0\nclick CancelLoadGameBtn\n" + save("trip") + "click ConfirmYesBtn\n");
+        Assert.NotEqual("not a save", File.ReadAllText(dir + "trip"));
     }
 }
