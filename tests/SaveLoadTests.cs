@@ -103,7 +103,7 @@ public class SaveLoadTests
         Assert.DoesNotContain("AudioSource", Play.run("click EndTurnBtn\n"));
     }
 
-    // Round trip: new game, save, main menu, load from its list; units, towns, turn, fog and camera come back; army names go on.
+    // Round trip: new game, save, main menu, load from its list; units, towns, turn, fog and camera come back; army names go on; a broken save can be saved over.
     [Fact]
     public void savedGameLoadsFromTheMainMenu()
     {
