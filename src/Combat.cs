@@ -22,48 +22,48 @@ public static class Combat
 		int unit1Losses = losses[0];
     	int unit2Losses = losses[1];
 
-        var victor = (unit1Losses > unit2Losses) ? unit1 : unit2;
-        var vanquished = (unit1 == victor) ? unit2 : unit1;
+        var loser = (unit1Losses > unit2Losses) ? unit1 : unit2;
+        var winner = (unit1 == loser) ? unit2 : unit1;
 
         // The side with fewer losses always keeps at least one troop; only the other side can be wiped out.
-        if (vanquished == unit1)
+        if (winner == unit1)
             unit1Losses = System.Math.Min(unit1Losses, unit1.unitInfo.totalUnitStr() - 1);
         else
             unit2Losses = System.Math.Min(unit2Losses, unit2.unitInfo.totalUnitStr() - 1);
 
-        bool victorWipedOut = false;
-        if (unit2 == victor && unit2Losses >= unit2.unitInfo.totalUnitStr())
-            victorWipedOut = true;
-        else if (unit1 == victor && unit1Losses >= unit1.unitInfo.totalUnitStr())
-            victorWipedOut = true;
+        bool loserWipedOut = false;
+        if (unit2 == loser && unit2Losses >= unit2.unitInfo.totalUnitStr())
+            loserWipedOut = true;
+        else if (unit1 == loser && unit1Losses >= unit1.unitInfo.totalUnitStr())
+            loserWipedOut = true;
         
 
         Logging.Log("unit1Losses: " + unit1Losses + "; unit2Losses: " + unit2Losses);
-        if (!victorWipedOut || victor != unit1)
+        if (!loserWipedOut || loser != unit1)
 		    unit1.applyLosses(unit1Losses);
         
-        if (!victorWipedOut || victor != unit2)
+        if (!loserWipedOut || loser != unit2)
 		    unit2.applyLosses(unit2Losses);
 
-        var losses1 = (unit1 == vanquished) ? unit1Losses : unit2Losses;
-        var losses2 = (unit1 == victor) ? unit1Losses : unit2Losses;
+        var winnerLosses = (unit1 == winner) ? unit1Losses : unit2Losses;
+        var loserLosses = (unit1 == loser) ? unit1Losses : unit2Losses;
 
-        var wipedOutStr = victorWipedOut ? " wiped out " : " defeated ";
-        var msg = vanquished.nameWithPlayer() + wipedOutStr +  victor.nameWithPlayer() + ", losing " + losses1 + " troops";
-        if (!victorWipedOut)
+        var wipedOutStr = loserWipedOut ? " wiped out " : " defeated ";
+        var msg = winner.nameWithPlayer() + wipedOutStr +  loser.nameWithPlayer() + ", losing " + winnerLosses + " troops";
+        if (!loserWipedOut)
         {
-            msg += " and killing " + losses2;
+            msg += " and killing " + loserLosses;
         }
 
-		return new CombatResult(victor, victorWipedOut, msg);
+		return new CombatResult(loser, loserWipedOut, msg);
     }
 
     
-	public static int[] calculateLosses(float unit1StrengthRoll, float unit2StrengthRoll, int unit1OrigStr, int unit2OrigStr)
+	public static int[] calculateLosses(float unit1Str, float unit2Str, int unit1OrigStr, int unit2OrigStr)
     {
 		float total = (unit1OrigStr + unit2OrigStr) / strengthDivider;
-		float unit1Ratio = unit1StrengthRoll / (unit1StrengthRoll + unit2StrengthRoll);
-		float unit2Ratio = unit2StrengthRoll / (unit1StrengthRoll + unit2StrengthRoll);
+		float unit1Ratio = unit1Str / (unit1Str + unit2Str);
+		float unit2Ratio = unit2Str / (unit1Str + unit2Str);
 
 		    
 		//Losses depend on the strength of the *other* army, hence I use the opposite ratio
