@@ -108,7 +108,7 @@ public class  PlayerManager{
 			player.name = pd.name;
 			player.number = pd.number;
 
-			player.startPoint = new Vector2((float)pd.startTownPoint.X, (float)pd.startTownPoint.Y);
+			player.startPoint = new Vector2(pd.startTownPoint.X, pd.startTownPoint.Y);
 
 			players.Add(player);
 		}

@@ -245,7 +245,7 @@ public class TownManager
                 // index 2 gives 2 + 3 * 1 = 5.
                 int timesGeneratedForCurrentPlayer = (i) + ((totalTowns / context.playerManager.playerCount) * (context.playerManager.getIndexOf(p) - 1));
 
-                float loadingPercent = loadingOffset + (((float)timesGeneratedForCurrentPlayer / (float)totalTowns) * loadingAmount);
+                float loadingPercent = loadingOffset + (((float)timesGeneratedForCurrentPlayer / totalTowns) * loadingAmount);
 
                 this.context.uiManager.setLoadingPercentage(loadingPercent);
 
@@ -266,13 +266,13 @@ public class TownManager
     /// turn 5. Tiles reachable within the minimum turns are then dropped. Returns null rather than
     /// an empty list.
     /// </summary>
-    private List<Tile> getAllowedTilesForFairTown(Tile originTownTile, int minTurnsFormOrigin, int targetTurnsFromOrigin, List<Tile> allowedTiles)
+    private List<Tile> getAllowedTilesForFairTown(Tile originTownTile, int minTurnsFromOrigin, int targetTurnsFromOrigin, List<Tile> allowedTiles)
     {
         List<Tile> filteredTiles = new List<Tile>();
 
         for (; targetTurnsFromOrigin <= 5; targetTurnsFromOrigin++)
         {
-            filteredTiles = this.context.gridManager.getMovesAllowed(originTownTile, targetTurnsFromOrigin * 10, null, true);
+            filteredTiles = this.context.gridManager.getMovesAllowed(originTownTile, targetTurnsFromOrigin * UnitBehaviour.maxMove, null, true);
             filteredTiles.RemoveAll(t => !allowedTiles.Contains(t));
 
             if (filteredTiles.Count >= 1)
@@ -281,9 +281,9 @@ public class TownManager
             }
         }
 
-        if (minTurnsFormOrigin > 0)
+        if (minTurnsFromOrigin > 0)
         {
-            List<Tile> tilesNotAllowed = this.context.gridManager.getMovesAllowed(originTownTile, minTurnsFormOrigin * 10, null, true);
+            List<Tile> tilesNotAllowed = this.context.gridManager.getMovesAllowed(originTownTile, minTurnsFromOrigin * UnitBehaviour.maxMove, null, true);
 
             filteredTiles.RemoveAll(t => tilesNotAllowed.Contains(t));
         }
@@ -393,19 +393,19 @@ public class TownManager
 
             this.checkForRecruitmentChange(townBehaviour);
 
-            int population;
+            int recruitChance;
 
             // Owners with fewer than 3 units recruit with 100, others with 75.
             if (context.unitManager.getUnitsForPlayer(townBehaviour.owner).Count < 3)
             {
-                population = 100;
+                recruitChance = 100;
             }
             else
             {
-                population = 75;
+                recruitChance = 75;
             }
 
-            townBehaviour.doRecruitment(population);
+            townBehaviour.doRecruitment(recruitChance);
         }
     }
 

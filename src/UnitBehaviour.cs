@@ -344,11 +344,11 @@ public class UnitBehaviour : MapItemBehaviour
 				if (!unitInfo.unitNumbers.ContainsKey (type)) {
 					continue;
 				}
-				int spawnFromType = UnitTypes.types [type].value;
+				int typeValue = UnitTypes.types [type].value;
 				// Each type takes an equal share of losses, turned from strength into a head count
 				// by the type's value. With 300 losses over 3 types and a value of 10, 10 are lost
 				// from that type.
-				int lostFromType = (int)Math.Round (losses / divValue / spawnFromType, 0);
+				int lostFromType = (int)Math.Round (losses / divValue / typeValue, 0);
 				// A type whose share rounds below one is skipped, and the others still take theirs.
 				if (lostFromType < 1) { // No point, fairly negligible. Do others instead
 					continue;
@@ -431,29 +431,29 @@ public class UnitBehaviour : MapItemBehaviour
 		}
 		// One banner per 100 strength, rounded up: 1–100 gives 1, 101–200 gives 2, capped at
 		// maxMove. Strength 0 or below is clamped to 1.
-		int numKegs = (int)Math.Floor ((unitInfo.totalUnitStr () - 1) / 100f) + 1;
-		if (numKegs > UnitBehaviour.maxMove) {
-			numKegs = UnitBehaviour.maxMove;
+		int numBanners = (int)Math.Floor ((unitInfo.totalUnitStr () - 1) / 100f) + 1;
+		if (numBanners > UnitBehaviour.maxMove) {
+			numBanners = UnitBehaviour.maxMove;
 		}
-		if (numKegs < 1) {
-			numKegs = 1;
+		if (numBanners < 1) {
+			numBanners = 1;
 		}
 		var unitTransform = this.gameObject.GetComponent<Transform> ();
 		List<GameObject> banners = this.getBanners ();
 		Sprite behindSprite = AssetManager.instance.getUnitSprite ("behind", owner.colorName);
 
-		if (banners.Count < numKegs) {
+		if (banners.Count < numBanners) {
 			// Add banners
-			int toAdd = numKegs - banners.Count;
+			int toAdd = numBanners - banners.Count;
 			for (int i = 1; i <= toAdd; i++) {
-				var behind = (GameObject)UnityEngine.Object.Instantiate (AssetManager.instance.unitBannerPF);
+				var behind = UnityEngine.Object.Instantiate (AssetManager.instance.unitBannerPF);
 				behind.name = "UnitBanner " + (banners.Count + i).ToString ();
 				behind.GetComponent<SpriteRenderer> ().sprite = behindSprite;
 				behind.GetComponent<Transform> ().SetParent (unitTransform);
 			}
-		} else if (banners.Count > numKegs) {
+		} else if (banners.Count > numBanners) {
 			// Remove banners
-			int toRemove = banners.Count - numKegs;
+			int toRemove = banners.Count - numBanners;
 			banners.Reverse ();
 			foreach (var banner in banners) {
 				UnityEngine.Object.Destroy (banner);
@@ -470,14 +470,14 @@ public class UnitBehaviour : MapItemBehaviour
 		float offset = 0.04f;
 		// Centres the stack on the unit. With 4 banners at 0.04 spacing, centreOffset is -0.06, so
 		// x runs -0.06 to 0.06.
-		float centreOffset = (((float)numKegs / 2f) + .5f - numKegs) * offset;
+		float centreOffset = ((numBanners / 2f) + .5f - numBanners) * offset;
 		int count = 0;
 		foreach (var banner in banners) {
 			if (!banner.activeSelf) {
 				continue;
 			}
 			// Earlier banners sort in front, and banner 0 carries the troop sprite.
-			banner.GetComponent<SpriteRenderer> ().sortingOrder = numKegs - count + 3;
+			banner.GetComponent<SpriteRenderer> ().sortingOrder = numBanners - count + 3;
 			float newX = (offset * count) + centreOffset;
 			var vect = new Vector3 (newX, 0, 0);
 			banner.GetComponent<Transform> ().localPosition = vect;

@@ -77,11 +77,11 @@ public class UnitManager
     {
         GameObject newUnit = GameObject.Instantiate(owner.unitPF);
         newUnit.SetActive(true);
-        UnitBehaviour info = newUnit.GetComponent<UnitBehaviour>();
-        info.context = context;
-        info.setLocation(pos);
-        info.unitInfo = unitInfo;
-        info.setOwner(owner);
+        UnitBehaviour unitBehaviour = newUnit.GetComponent<UnitBehaviour>();
+        unitBehaviour.context = context;
+        unitBehaviour.setLocation(pos);
+        unitBehaviour.unitInfo = unitInfo;
+        unitBehaviour.setOwner(owner);
 
         //add unit to unit list
         units.Add(newUnit);
@@ -107,23 +107,23 @@ public class UnitManager
         {
             // would require looping through all the units on a tile to see if any belong to human player and if they are nearby but seems unlikely
             Logging.Log("Unit not sighted by current player");
-            info.hide();
+            unitBehaviour.hide();
         }
         if (!GameConf.instance.mapRevealed || GameConf.instance.fogOfWar)
         {
             // Reveals sectors around the new unit unless the map is fully revealed with fog of war
             // off.
-            info.revealSectors(info.getTile());
+            unitBehaviour.revealSectors(unitBehaviour.getTile());
         }
 
-        info.unitStrTxt = unitStrTxt;
-        info.updateUnitDisplay();
+        unitBehaviour.unitStrTxt = unitStrTxt;
+        unitBehaviour.updateUnitDisplay();
 
         if (owner.isAI())
         {
             // Only AI-owned units get an AI state; mergeUnits relies on it being null for human
             // units.
-            info.aiState = new UnitAIState(info);
+            unitBehaviour.aiState = new UnitAIState(unitBehaviour);
         }
 
         return newUnit;
@@ -145,10 +145,10 @@ public class UnitManager
 
         foreach (Player player in players)
         {
-            TownBehaviour townInfo = player.startTown;
-            Dictionary<string, int> numbers = new Dictionary<string, int>() { { townInfo.townInfo.recruiting, 50 } }; 
+            TownBehaviour startTown = player.startTown;
+            Dictionary<string, int> numbers = new Dictionary<string, int>() { { startTown.townInfo.recruiting, 50 } }; 
             // NB start towns only allowed to build infantry
-            GameObject unit = createNewUnitWithNumbers(townInfo.getLocation(), player, numbers);
+            createNewUnitWithNumbers(startTown.getLocation(), player, numbers);
         }
     }
 
@@ -251,18 +251,18 @@ public class UnitManager
         {
             return;
         }
-        float perc = (float)newUnitStrength / (float)origUnit.unitInfo.totalUnitStr();
+        float perc = (float)newUnitStrength / origUnit.unitInfo.totalUnitStr();
         foreach (KeyValuePair<string, int> pair in origUnit.unitInfo.unitNumbers)
         {
             // Each type is rounded on its own, so the new unit's total can differ from
             // newUnitStrength by rounding.
-            int typeForNewUnit = (int)System.Math.Round(pair.Value * perc, 0);
-            // New code to guard against splitting 3/2 -> 1/4 or such ludicrous possibilities
-            if (typeForNewUnit > pair.Value)
+            int numberForNewUnit = (int)System.Math.Round(pair.Value * perc, 0);
+            // Guard against splitting 3/2 -> 1/4 or such ludicrous possibilities
+            if (numberForNewUnit > pair.Value)
             {
-                typeForNewUnit = pair.Value;
+                numberForNewUnit = pair.Value;
             }
-            newNumbers[pair.Key] = typeForNewUnit;
+            newNumbers[pair.Key] = numberForNewUnit;
         }
         splitUnit(origUnit, newNumbers);
     }
@@ -313,8 +313,7 @@ public class UnitManager
             return;
         }
         // Integer halving: a strength of 7 splits off 3, leaving 4.
-        int stre = unitToMove.unitInfo.totalUnitStr() / 2;
-        splitUnit(unitToMove, stre);
+        splitUnit(unitToMove, unitToMove.unitInfo.totalUnitStr() / 2);
         context.uiManager.hide("SplitUnitPanel");
         context.uiManager.showUnitPanel(unitToMove);
     }
@@ -322,44 +321,44 @@ public class UnitManager
 
     public List<UnitBehaviour> getUnitsForPlayer(Player player)
     {
-        List<UnitBehaviour> lis = new List<UnitBehaviour>();
+        List<UnitBehaviour> result = new List<UnitBehaviour>();
         foreach (GameObject unit in units)
         {
-            UnitBehaviour uni = unit.GetComponent<UnitBehaviour>();
-            if (uni.owner == player)
+            UnitBehaviour unitBehaviour = unit.GetComponent<UnitBehaviour>();
+            if (unitBehaviour.owner == player)
             {
-                lis.Add(uni);
+                result.Add(unitBehaviour);
             }
         }
-        return lis;
+        return result;
     }
 
     public List<UnitBehaviour> getUnitsNotOwnedByPlayer(Player player)
     {
-        List<UnitBehaviour> lis = new List<UnitBehaviour>();
+        List<UnitBehaviour> result = new List<UnitBehaviour>();
         foreach (GameObject unit in units)
         {
-            UnitBehaviour uni = unit.GetComponent<UnitBehaviour>();
-            if (uni.owner != player)
+            UnitBehaviour unitBehaviour = unit.GetComponent<UnitBehaviour>();
+            if (unitBehaviour.owner != player)
             {
-                lis.Add(uni);
+                result.Add(unitBehaviour);
             }
         }
-        return lis;
+        return result;
     }
 
     public List<UnitBehaviour> getEnemyUnits(Player player)
     {
-        List<UnitBehaviour> lis = new List<UnitBehaviour>();
+        List<UnitBehaviour> result = new List<UnitBehaviour>();
         foreach (GameObject unit in units)
         {
-            UnitBehaviour uni = unit.GetComponent<UnitBehaviour>();
-            if (player.isEnemyOf(uni.owner))
+            UnitBehaviour unitBehaviour = unit.GetComponent<UnitBehaviour>();
+            if (player.isEnemyOf(unitBehaviour.owner))
             {
-                lis.Add(uni);
+                result.Add(unitBehaviour);
             }
         }
-        return lis;
+        return result;
     }
 
     /// <summary>
