@@ -112,7 +112,7 @@ public class AIController {
 		// ***
 		// ***    Max def strength ***
 		// ***
-		maxDefPercentage = (int)(((float)aiPlayer.totalEnemyTroopStrength() / (float)aiPlayer.totalTroopStrength())*100);
+		maxDefPercentage = (int)(((float)aiPlayer.totalEnemyTroopStrength() / aiPlayer.totalTroopStrength())*100);
 		if (maxDefPercentage < 40 ) {
 			maxDefPercentage = 40;
 		}
@@ -375,9 +375,9 @@ public class AIController {
 			bool isTown = go.GetComponent<TownBehaviour>() == null ? false : true;
 			// Towns may draw units from up to 3 turns away and have a move budget of 30, units
 			// from 1 turn and a budget of 10.
-			int moveWeight = isTown ? 3 : 1;
+			int moveWeight = isTown ? maxMvTurns : 1;
 
-			int maxMvBudget = 10 * moveWeight;
+			int maxMvBudget = UnitBehaviour.maxMove * moveWeight;
 			
 			if (mi.owner == null || aiPlayer.isEnemyOf(mi.owner)) {
                 logDT("Getting units near target");
@@ -400,18 +400,18 @@ public class AIController {
 				//Can't just add the defence in the town, as allies may also be setting attack on the unit
 				UnitBehaviour defender = mi.getUnit();
 				// Only the unit on the tile counts as defence, not allied units around it.
-				int townDef = (defender == null) ? 0 : defender.unitInfo.totalUnitStr();
+				int defStr = (defender == null) ? 0 : defender.unitInfo.totalUnitStr();
 				
 				List<UnitBehaviour> unitsAvailable = getAvailableUnitsNearTarget(mi);
-				int townStr = unitsAvailable.Sum(u => u.unitInfo.totalUnitStr());
+				int attStr = unitsAvailable.Sum(u => u.unitInfo.totalUnitStr());
 
 				float troopScore;
-				if (townDef == 0 && townStr == 0) {
+				if (defStr == 0 && attStr == 0) {
 					troopScore = 0;
-				} else if (townDef == 0 || willWipeOut(townStr,townDef)) {
+				} else if (defStr == 0 || willWipeOut(attStr,defStr)) {
 					troopScore = 20;
-				} else if (townStr > 0 && shouldAttack(townStr,townDef)) {
-					troopScore = (float)townStr / (float)townDef;
+				} else if (attStr > 0 && shouldAttack(attStr,defStr)) {
+					troopScore = (float)attStr / defStr;
 				} else { //should cut the losses on a target if can't take
 					troopScore = -20;
 				}
@@ -428,8 +428,8 @@ public class AIController {
 				// Example: move cost 4, troopScore 20, neutral town: 100 - 12 + 20 + 5 + 10 = 123.
 				double score = 100 - (moveCost * 3) + troopScore + neutralBonus + townBonus;
 				targetScores.Add(mi,score);
-				Logging.Log("Considering target at "+mi.getMapCoord()+" ("+ (isTown ? "town" : "unit")+") ; score: "+score+"[move cost: "+moveCost+"; defStr: "+townDef+
-				                      "; attStr: "+townStr+"; troopScore: "+troopScore+"; neutralBonus: "+neutralBonus+"]");
+				Logging.Log("Considering target at "+mi.getMapCoord()+" ("+ (isTown ? "town" : "unit")+") ; score: "+score+"[move cost: "+moveCost+"; defStr: "+defStr+
+				                      "; attStr: "+attStr+"; troopScore: "+troopScore+"; neutralBonus: "+neutralBonus+"]");
                 logDT("Done with target calculation");
             }
 			
@@ -446,7 +446,7 @@ public class AIController {
         if (targetsAssigned.Contains(mapItem)) { return; }
 		Logging.Log("Assigning units to target at "+mapItem.getMapCoord()+" (score: "+targetScore+")");
 		bool isTown = mapItem.GetComponent<TownBehaviour>() == null ? false : true;
-		int moveWeight = isTown ? 3 : 1;
+		int moveWeight = isTown ? maxMvTurns : 1;
 		UnitBehaviour enemyUnit = mapItem.getUnit();
 		
 		List<UnitBehaviour> unitsNear = getAvailableUnitsNearTarget(mapItem,moveWeight);
@@ -699,10 +699,10 @@ public class AIController {
 		foreach (UnitBehaviour unit in unitList) {
 			// Units with no AI state are treated as having 10 moves and are routed with the plain
 			// pathTo.
-			int unitMoves = (unit.aiState == null) ? 10 : unit.movesRemaining();
+			int unitMoves = (unit.aiState == null) ? UnitBehaviour.maxMove : unit.movesRemaining();
 			// Each extra turn allows 10 more move points. Example: 4 moves left and 3 turns gives
 			// a cutoff of 24.
-			int cutOffDist = unitMoves+(10*(turnsAway-1));
+			int cutOffDist = unitMoves+(UnitBehaviour.maxMove*(turnsAway-1));
 			Tile unitTile = unit.getTile();
 			if (unitTile.distanceTo(mapItem.getTile()) > cutOffDist) { continue; }
 
@@ -788,8 +788,8 @@ public class AIController {
         unitCombos.RemoveAll(c => shouldAttack(c.Sum(u => u.unitInfo.totalUnitStr()),enemyUnit.unitInfo.totalUnitStr()) == false); //need combined move to overcome the target
         // Strongest combinations are tried first; the first with a valid merge point wins.
         unitCombos.QuickSort((a,b) => {
-            int aStr = b.Sum(u => u.unitInfo.totalUnitStr());
-            return aStr.CompareTo(a.Sum(u => u.unitInfo.totalUnitStr()));
+            int bStr = b.Sum(u => u.unitInfo.totalUnitStr());
+            return bStr.CompareTo(a.Sum(u => u.unitInfo.totalUnitStr()));
         });
         Logging.Log("Combos to test: " + unitCombos.Count);
         int index = 0;
@@ -806,14 +806,13 @@ public class AIController {
                     allowedMoves = unit.aiState.getMovesAllowed();
                 }
                 else {
-                    List<Tile> intersectList = allowedMoves.Intersect(unit.aiState.getMovesAllowed()).ToList();
-                    allowedMoves = intersectList;
+                    allowedMoves = allowedMoves.Intersect(unit.aiState.getMovesAllowed()).ToList();
                 }
             }
 
             if (allowedMoves.Count > 0) {
                 int? fastestMergeAndAttack = null;
-                Tile chosenM3Point = null;
+                Tile chosenMergePoint = null;
                 foreach (Tile commonTile in allowedMoves) {
                     // Don't merge on the target
                     if (commonTile == mapItem.getTile()) { continue; }
@@ -833,13 +832,13 @@ public class AIController {
                     if (attackers.Find(u => u.movesRemaining() < moveCostToTown + u.aiState.moveCostTo(commonTile)) != null) { continue; }
                     if (fastestMergeAndAttack == null || mergeAndAttackFastest < fastestMergeAndAttack) {
                         fastestMergeAndAttack = mergeAndAttackFastest;
-                        chosenM3Point = commonTile;
+                        chosenMergePoint = commonTile;
                     }
                 }
-                if (chosenM3Point != null) {
+                if (chosenMergePoint != null) {
                     //At the completion of the loop, should have the lowest scoring point in commonMovingTiles
                     unitList = attackers;
-                    mergePoint = chosenM3Point;
+                    mergePoint = chosenMergePoint;
                     break;
                 }
             }

@@ -91,15 +91,15 @@ public class AIPlayer : Player
                 {
                     TileBehaviour nextTileB = Context.instance.gridManager.getTileFromMovementTile(pathAsList[0]).GetComponent<TileBehaviour>();
                     GameObject nextTileUnit = nextTileB.getPlayerUnit(unitToMove.owner);
-                    bool nextTilePlayerUnitCanMerge = false;
+                    bool nextTilePlayerUnitCannotMerge = false;
                     if (nextTileUnit != null)
                     {
                         // True when the unit on the next tile says it can't be merged onto, which
                         // lets the path skip past that tile.
-                        nextTilePlayerUnitCanMerge = !nextTileUnit.GetComponent<UnitBehaviour>().aiState.canMergeOnto();
+                        nextTilePlayerUnitCannotMerge = !nextTileUnit.GetComponent<UnitBehaviour>().aiState.canMergeOnto();
                     }
 
-                    if (nextTilePlayerUnitCanMerge || nextTileB.hasAlliedUnitOrTown(this))
+                    if (nextTilePlayerUnitCannotMerge || nextTileB.hasAlliedUnitOrTown(this))
                     {
                         pathAsList.Shift();
                     }

@@ -331,7 +331,7 @@ public class GridManager
 
         // percentWater is scaled by 10 to get a percentage of the area. For example, 3 on a
         // 1200-tile map gives a limit of 360, and waterDepth is 12.
-        int waterLimit = (int)((float)area * (percentWater * 10 / 100));
+        int waterLimit = (int)(area * (percentWater * 10 / 100));
         int waterDepth = (int)((float)area * 0.01);
 
         Logging.Log("water size: " + waterLimit);
@@ -354,7 +354,7 @@ public class GridManager
 
             int rand_idx_x = UnityEngine.Random.Range(0, context.MapWidth - 1);
             int rand_idx_y = UnityEngine.Random.Range(0, context.MapHeight - 1);
-            GameObject tile_GO = tiles[(int)rand_idx_x, (int)rand_idx_y];
+            GameObject tile_GO = tiles[rand_idx_x, rand_idx_y];
             Tile tile = tile_GO.GetComponent<TileBehaviour>().tile;
             // if it id has moveCost it is used already
             // and can be ignored
@@ -389,7 +389,7 @@ public class GridManager
                 Logging.Log("No path between start point " + startPoint + " and centre tile " + centreStartPoint + "; creating one");
                 // The second search is allowed through impassable tiles, so it always crosses the
                 // water that cut the start point off.
-                Path<Tile> cleardThoughPath = PathFinder.FindPath(
+                Path<Tile> clearedThroughPath = PathFinder.FindPath(
                                                   startPoint,
                                                   centreStartPoint,
                                                   null,
@@ -397,7 +397,7 @@ public class GridManager
                                                   true, // impassable
                                                   false // use cache
                                               );
-                foreach (Tile tile in cleardThoughPath)
+                foreach (Tile tile in clearedThroughPath)
                 {
                     if (!tile.Passable)
                     {
@@ -603,7 +603,7 @@ public class GridManager
         sector.GetComponent<TileBehaviour>().terrain = terrainType;
         // A null moveCost marks a sector as not yet generated. Every generation step relies on
         // this, so this method is what marks a sector as done.
-        sector.GetComponent<TileBehaviour>().tile.moveCost = (int?)TerrainManager.getTerrainData(terrainType).moveCost;
+        sector.GetComponent<TileBehaviour>().tile.moveCost = TerrainManager.getTerrainData(terrainType).moveCost;
         sector.GetComponent<TileBehaviour>().tile.Passable = TerrainManager.getTerrainData(terrainType).passable;
 
         sector.GetComponent<SpriteRenderer>().sprite = TerrainManager.selectSprite(terrainType);
@@ -695,8 +695,7 @@ public class GridManager
         // Rows are 0.72 of the tile height apart, so the hex sprites overlap vertically.
         float y = initPos.y - (gridPos.y * tileHeight) * 0.72f;
 
-        Vector3 pos = new Vector3(x, y, 0);
-        return pos;
+        return new Vector3(x, y, 0);
     }
 
     private void calcInitPos()
@@ -708,8 +707,7 @@ public class GridManager
 
     public GameObject getTileAtPos(int x, int y)
     {
-        GameObject result = tiles[x, y];
-        return result;
+        return tiles[x, y];
     }
 
     public GameObject getTileFromMovementTile(Tile movementTile)
@@ -776,8 +774,8 @@ public class GridManager
             {
                 go = GameObject.Instantiate(AssetManager.instance.warningLinePF);
             }
-            var worldPos = new Vector2(tile.X + tile.Y / 2, tile.Y);
-            go.transform.position = calcWorldCoord(worldPos);
+            var gridPos = new Vector2(tile.X + tile.Y / 2, tile.Y);
+            go.transform.position = calcWorldCoord(gridPos);
 
             this.path.Add(go);
             go.transform.parent = lines.transform;
@@ -854,10 +852,10 @@ public class GridManager
     }
     public List<Point> getHiddenTilePoints(Player player)
     {
-        List<TileBehaviour> hiddenTilePoints = getTileList().Where(t => !t.isVisible(player)).ToList();
+        List<TileBehaviour> hiddenSectors = getTileList().Where(t => !t.isVisible(player)).ToList();
         List<Point> hiddenList = new List<Point>();
 
-        foreach (var tb in hiddenTilePoints)
+        foreach (var tb in hiddenSectors)
         {
             // These points use the grid coordinates in coord, not the axial Tile location.
             hiddenList.Add(new Point((int)tb.coord.x, (int)tb.coord.y));

@@ -267,13 +267,13 @@ public class TileBehaviour : MonoBehaviour {
     }
 
     public void centreCamera() {
-        Dictionary<string, int> dems = this.context.gridManager.getMapDimensions();
+        Dictionary<string, int> dims = this.context.gridManager.getMapDimensions();
         // Centre the camera on this tile
         Vector3 newPos = this.GetComponent<Transform>().position;
         Logging.Log("Tile world pos: " + newPos);
 
         // Offsets in world units keep edge tiles from sitting at the screen edge. A tile at x == 0
-        // shifts the camera 3 right; one at y == dems["y"] shifts it 2 - 1 = 1 up.
+        // shifts the camera 3 right; one at y == dims["y"] shifts it 2 - 1 = 1 up.
         int plusX = 3;
         int plusY = 2;
 
@@ -283,11 +283,11 @@ public class TileBehaviour : MonoBehaviour {
         if (this.coord.y == 0) {
             newPos.y -= plusY;
         }
-        if (this.coord.x == dems["x"]) {
+        if (this.coord.x == dims["x"]) {
             newPos.x -= plusX;
         }
 
-        if (this.coord.y == dems["y"]) {
+        if (this.coord.y == dims["y"]) {
             // Accounting for the discrepancy between hexagon height
             // and the distance between them
             newPos.y += plusY - 1;
@@ -366,9 +366,8 @@ public class TileBehaviour : MonoBehaviour {
         // Town just changes the sprite
         bool overallCurrentlySighted = this.isCurrentlySighted(sightingItemOwner);
         if (priorOverallCurrentlySighted != overallCurrentlySighted) {
-            List<GameObject> units = this.getUnits();
             // Unit sprite updated
-            foreach (GameObject unit in units) {
+            foreach (GameObject unit in this.getUnits()) {
                 unit.GetComponent<UnitBehaviour>().showHide(newState);
             }
 
