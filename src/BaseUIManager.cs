@@ -99,11 +99,11 @@ public abstract class BaseUIManager {
         }
 
         foreach(string name in imageNames) {
-            GameObject f = GameObject.Find(name);
-            if (f == null) {
+            GameObject img = GameObject.Find(name);
+            if (img == null) {
                 throw new ArgumentException("Can't find image " + name);
             }
-            images[name] = f;
+            images[name] = img;
         }
 
         // Panels come last so other objects are found while their parent panels are still active;

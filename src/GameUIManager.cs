@@ -256,14 +256,12 @@ public class GameUIManager : BaseUIManager {
 
         // if in debug mode, pressing r reveals all tiles
         if (Debug.isDebugBuild && Input.GetKey("r") && !GameConf.instance.mapRevealed) {
-            GameObject tile;
             var tiles = context.gridManager.tiles;
             var width = tiles.GetLength(0);
-            var heigth = tiles.GetLength(1);
+            var height = tiles.GetLength(1);
             for (var x = 0; x < width; x++) {
-                for (var y = 0; y < heigth; y++) {
-                    tile = tiles[x,y];
-                    tile.GetComponent<TileBehaviour>().show(context.playerManager.getCurrentPlayer());
+                for (var y = 0; y < height; y++) {
+                    tiles[x,y].GetComponent<TileBehaviour>().show(context.playerManager.getCurrentPlayer());
                 }
             }
         }
@@ -364,9 +362,9 @@ public class GameUIManager : BaseUIManager {
         var planes = GeometryUtility.CalculateFrustumPlanes(cameraComp);
         // Aspect ratio; an orthographic view is 2 * orthographicSize tall and that times aspect
         // wide.
-        var width = (float)Screen.width / (float)Screen.height;
+        var aspect = (float)Screen.width / Screen.height;
         var height = cameraComp.orthographicSize * 2;
-        var bounds = new Bounds(camera.transform.position, new Vector3(height * width, height, 20));
+        var bounds = new Bounds(camera.transform.position, new Vector3(height * aspect, height, 20));
 
         // reduce it by the size of one sprite to get the above mentioned effect (a bit before
         // screen reached)
@@ -419,9 +417,9 @@ public class GameUIManager : BaseUIManager {
         var scoreTypes = new string[] { "Label", "Troops", "Towns" };
         // Hides scoreboard rows above aiPlayers + 1, e.g. with 2 AI players row 4 is hidden and
         // rows 1 to 3 stay.
-        for (var player = 4; player > GameConf.instance.aiPlayers + 1; player--) {
+        for (var playerNumber = 4; playerNumber > GameConf.instance.aiPlayers + 1; playerNumber--) {
             foreach (var scoreType in scoreTypes) {
-                getText(getScoreBoardTxtName(player, scoreType)).SetActive(false);
+                getText(getScoreBoardTxtName(playerNumber, scoreType)).SetActive(false);
             }
         }
 

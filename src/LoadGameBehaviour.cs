@@ -72,19 +72,19 @@ public class LoadGameBehaviour : UIManagedPanel
         }
     }
 
-    private void loadGame(string gameName)
+    private void loadGame(string gameFile)
     {
         BinaryFormatter bf = new BinaryFormatter();
         bf.Binder = new SaveGame.TypeBinder();
         SaveGame saveGame;
-        using (FileStream file = File.Open(gameName, FileMode.Open)) {
+        using (FileStream file = File.Open(gameFile, FileMode.Open)) {
             saveGame = (SaveGame)bf.Deserialize(file);
         }
         saveGame.set = true;
         
         Logging.Log("Loading Game...");
         GameConf.instance.gameToLoad = saveGame;
-        GameConf.instance.saveGameName = Path.GetFileName(gameName);
+        GameConf.instance.saveGameName = Path.GetFileName(gameFile);
         UnityEngine.SceneManagement.SceneManager.LoadScene("1");
     }
 

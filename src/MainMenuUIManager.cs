@@ -58,11 +58,8 @@ public class MainMenuUIManager: BaseUIManager {
     "FogOfWarToggle"
   };
 
-  /// <summary>
-  /// new hides the base class's static field of the same name.
-  /// </summary>
-  private static new string[] inputFieldNames = new string[] {};
-  private static new string[] imageNames = new string[] {};
+  private static string[] inputFieldNames = new string[] {};
+  private static string[] imageNames = new string[] {};
 
   private static string canvasName = "MainMenuCanvas";
 

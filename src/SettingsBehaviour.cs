@@ -24,7 +24,7 @@ public class SettingsBehaviour : UIManagedPanel {
 		// onResolutionChange would have nothing to index.
 		if(resolutions.Length == 0) {
 			uiManager.getDropdown("ResolutionDropDown").GetComponent<Dropdown>().captionText.text = "Unavailable";
-			((Selectable) uiManager.getDropdown("ResolutionDropDown").GetComponent<Dropdown>()).interactable = false;
+			uiManager.getDropdown("ResolutionDropDown").GetComponent<Dropdown>().interactable = false;
 		} else {
 			int currentResIdx = 0;
 			List<Dropdown.OptionData> opts = new List<Dropdown.OptionData>();

@@ -49,8 +49,7 @@ public class SoundManager : MonoBehaviour {
 			return;
 		}
 		if(!sfx.ContainsKey(soundName)) {
-			// An unknown name throws even when sound is muted? No: the mute check comes first, so
-			// muted calls never throw.
+			// The mute check comes first, so muted calls never throw for an unknown name.
 			throw new UnityException("Unknown sound: " + soundName);
 		}
 		

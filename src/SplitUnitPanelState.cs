@@ -49,8 +49,7 @@ public class SplitUnitPanelState : PanelState  {
 	private Slider getSliderForType(string type) {
 		string sliderName = type + "Slider";
 		GameObject sliderObj = context.uiManager.getSlider(sliderName);
-		Slider slider = sliderObj.GetComponent<Slider>();
-		return slider;
+		return sliderObj.GetComponent<Slider>();
 	}
 	
 	/// <summary>Called when a split unit slider is changed</summary>
