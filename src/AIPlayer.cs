@@ -82,9 +82,8 @@ public class AIPlayer : Player
                 {
 					break;
 				}
-                List<Tile> pathAsList = path.GetAsList();
                 // Truncates the path to what the unit can move this turn.
-                pathAsList = unitTile.truncatePathToMoveLength(path, unitToMove.movesRemaining());
+                List<Tile> pathAsList = unitTile.truncatePathToMoveLength(path, unitToMove.movesRemaining());
                 // Drops leading path tiles that hold an own unit marked by canMergeOnto or an
                 // allied unit or town. The first one dropped is presumably the unit's own tile.
                 while (pathAsList.Count > 0)

@@ -359,7 +359,6 @@ public class GameUIManager : BaseUIManager {
     public bool isNearCameraEdge(GameObject objectToCheck) {
 
         // create the camera frustum as a bound
-        var planes = GeometryUtility.CalculateFrustumPlanes(cameraComp);
         // Aspect ratio; an orthographic view is 2 * orthographicSize tall and that times aspect
         // wide.
         var aspect = (float)Screen.width / Screen.height;

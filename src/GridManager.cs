@@ -271,7 +271,7 @@ public class GridManager
 
                 if ((count % 10) == 0)
                 {
-                    context.uiManager.setLoadingPercentage(0.6f + ((float)count / (float)centerCount) * percentDiv);
+                    context.uiManager.setLoadingPercentage(0.6f + ((float)count / centerCount) * percentDiv);
                     yield return null;
                 }
             } while (redo);
@@ -924,12 +924,12 @@ public class GridManager
     // are totally blocked for pathing
     public List<Tile> getBlockedTiles(Player player)
     {
-        var enemyUnitsAndCities = context.unitManager.getUnitsNotOwnedByPlayer(player);
+        var enemyUnits = context.unitManager.getUnitsNotOwnedByPlayer(player);
         // Allied units are not obstacles, unless one stands on destTile.
-        enemyUnitsAndCities.RemoveAll(u => player.isAllyOf(u.owner) && !(u.getTile() == destTile));
+        enemyUnits.RemoveAll(u => player.isAllyOf(u.owner) && !(u.getTile() == destTile));
 
         var blocked = new List<Tile>();
-        foreach (var unit in enemyUnitsAndCities)
+        foreach (var unit in enemyUnits)
         {
             var unitTile = unit.getLocation();
             // Destination tile being enemy is fine

@@ -173,7 +173,7 @@ public class TownManager
     {
         foreach (Player p in this.context.playerManager.players)
         {
-            p.startTown.GetComponent<TownBehaviour>().revealSectors();
+            p.startTown.revealSectors();
         }
     }
 
@@ -413,8 +413,7 @@ public class TownManager
     {
         Player currentPlayer = context.playerManager.getCurrentPlayer();
 
-        TownBehaviour townBehaviour = currentPlayer.startTown.GetComponent<TownBehaviour>();
-        townBehaviour.centreCamera();
+        currentPlayer.startTown.centreCamera();
     }
 
     public void selectTown(TownBehaviour town)

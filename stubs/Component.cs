@@ -81,13 +81,6 @@ namespace UnityEngine
                 .Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
     }
 
-    public struct Plane { }
-
-    public static class GeometryUtility
-    {
-        public static Plane[] CalculateFrustumPlanes(Camera camera) => new Plane[6];
-    }
-
     public class Sprite : Object { }
 
     public class TextAsset : Object
