@@ -86,10 +86,10 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unitAI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==70,"Expected Unit 2 strength of 70 but got "+unitAI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
                         // Check there are no excess units
-                        var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+                        var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
                         // Exactly one AI unit must remain, which proves both outside units were
                         // merged rather than left next to the town.
-                        Assert(unitCountAI.Count == 1, "Wrong number of units - units not merged?");
+                        Assert(unitsAI.Count == 1, "Wrong number of units - units not merged?");
 
 						return true;
 					}
@@ -152,10 +152,10 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==100,"Expected def unit 2 strength of 100 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
                         
                         // Check there are no excess units
-                        var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+                        var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
                         // Three units means one 100 defender per town plus one unit holding the
                         // remainder, 440 - 200 = 240.
-                        Assert(unitCountAI.Count == 3, "Wrong number of units - units not merged/split?");
+                        Assert(unitsAI.Count == 3, "Wrong number of units - units not merged/split?");
 						return true;
 					}
 				}
@@ -200,15 +200,14 @@ public class TestAIDefence : TestStdIntBase
 					() =>
 					{
 						var unit1AI = getUnitAt(0, 0);
-						// Value 20 is the split minimum named in the message; an assignment
-						// smaller than that counts as a failure.
-						Assert((unit1AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() >= 20),"Defending unit is less than minUnitSplitSize");
+						// An assignment smaller than the split minimum counts as a failure.
+						Assert((unit1AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() >= AIController.minUnitSplitSize),"Defending unit is less than minUnitSplitSize");
 
                         // Check there are no excess units
-                        var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+                        var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
                         // Two units: the defender at (0,0) plus whatever remains of the 40 after
                         // the split.
-                        Assert(unitCountAI.Count == 2, "Wrong number of units - units not merged/split?");
+                        Assert(unitsAI.Count == 2, "Wrong number of units - units not merged/split?");
 						return true;
 					}
 				}
@@ -260,10 +259,10 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==200,"Expected Unit strength of 200 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
 						// 300 troops in total end up in exactly two stacks, so every unit must
 						// have been merged into one of the towns.
-						Assert(unitCountAI.Count == 2, "Wrong number of units - units not merged/split?");
+						Assert(unitsAI.Count == 2, "Wrong number of units - units not merged/split?");
 							
 						return true;
 					}
@@ -315,8 +314,8 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==100,"Expected Unit strength of 105 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count == 2, "Wrong number of units");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count == 2, "Wrong number of units");
 						return true;
 					}
 				}
@@ -366,8 +365,8 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==100,"Expected Unit strength of 100 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count == 2, "Wrong number of units");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count == 2, "Wrong number of units");
 						return true;
 					}
 				}
@@ -420,8 +419,8 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==25,"Expected Unit 2 strength of 25 but got "+unit2.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count == 3, "Wrong number of units");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count == 3, "Wrong number of units");
 						return true;
 					}
 				}
@@ -471,8 +470,8 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==75,"Expected Unit 2 strength of 75 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count == 2, "Wrong number of units");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count == 2, "Wrong number of units");
 
 						return true;
 					}
@@ -523,8 +522,8 @@ public class TestAIDefence : TestStdIntBase
 						Assert(unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr()==25,"Expected def unit 2 strength of 25 but got "+unit2AI.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr());
 
 						// Check there are no excess units
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count == 2, "Wrong number of units");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count == 2, "Wrong number of units");
 						return true;
 					}
 				}

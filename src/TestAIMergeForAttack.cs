@@ -69,8 +69,8 @@ public class TestAIMergeForAttack : TestStdIntBase
 						Assert(unitMerged.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() >= 100, "Merged unit has wrong strength");
 
 						// Count the units - we should only have one remaining for the AI
-		                var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-		                Assert(unitCountAI.Count == 1, "Wrong number of units - merge didn't happen?"); 
+		                var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+		                Assert(unitsAI.Count == 1, "Wrong number of units - merge didn't happen?"); 
 
 						// Check player unit still exists and has correct strength, as we don't attack right now
 						Assert(playerUnit1.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() <= 200,"Attacked player unit has wrong strength");
@@ -128,10 +128,10 @@ public class TestAIMergeForAttack : TestStdIntBase
 					{
 						// Check units have merged when they should
 
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count== 1, "Wrong number of units - merge didn't happen?");
-						AssertUnitLoc(unitCountAI[0].gameObject, new Vector2(1,0), "Unit 1 not in rendevous sector");
-						Assert(unitCountAI[0].GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() <= 210, "Merged unit has wrong strength");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count== 1, "Wrong number of units - merge didn't happen?");
+						AssertUnitLoc(unitsAI[0].gameObject, new Vector2(1,0), "Unit 1 not in rendevous sector");
+						Assert(unitsAI[0].unitInfo.totalUnitStr() <= 210, "Merged unit has wrong strength");
 
 						return true;
 					}
@@ -178,12 +178,12 @@ public class TestAIMergeForAttack : TestStdIntBase
 					{
 						// Check units have merged when they should
 
-						var unitCountAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
-						Assert(unitCountAI.Count== 2, "Wrong number of units - merge didn't happen?");
+						var unitsAI = context.unitManager.getUnitsForPlayer(getAIPlayer(1));
+						Assert(unitsAI.Count== 2, "Wrong number of units - merge didn't happen?");
 						// This relies on getUnitsForPlayer returning the merged unit first in the
 						// list.
-						AssertUnitLoc(unitCountAI[0].gameObject, new Vector2(1,0), "Unit not in rendevous sector");
-						Assert(unitCountAI[0].GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() <= 240, "Merged unit has wrong strength");
+						AssertUnitLoc(unitsAI[0].gameObject, new Vector2(1,0), "Unit not in rendevous sector");
+						Assert(unitsAI[0].unitInfo.totalUnitStr() <= 240, "Merged unit has wrong strength");
 
 						Assert(unit3.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr() == 70, "Unmerged unit has wrong strength");
 

@@ -125,7 +125,7 @@ public class TestAISeek : TestStdIntBase {
 
                 unit1 = createAIUnit(4, 4, new Dictionary<string, int>() { { "Infantry", 30 } });
                 // Six moves from (4,4) are enough to take (3,3) and then go on to (0,0). A unit
-                // that stopped after one capture would fail the location check at line 130.
+                // that stopped after one capture would fail the location check below.
                 unit1.GetComponent<UnitBehaviour>().setMovesRemaining(6);
 
             },
@@ -153,8 +153,8 @@ public class TestAISeek : TestStdIntBase {
 
                     // Two AI towns after the turn means both neutral towns the unit passed through
                     // were captured, not just walked through.
-                    List<GameObject> askTowns = context.townManager.getTownsForPlayer(getAIPlayer(1));
-                    Assert(askTowns.Count == 2, "Expected 2 captured towns for AI, but got " + askTowns.Count);
+                    List<GameObject> aiTowns = context.townManager.getTownsForPlayer(getAIPlayer(1));
+                    Assert(aiTowns.Count == 2, "Expected 2 captured towns for AI, but got " + aiTowns.Count);
                     return true;
                 },
             },
@@ -726,7 +726,7 @@ public class TestAISeek : TestStdIntBase {
                 unit2 = createAIUnit(3, 2, new Dictionary<string, int>() { { "Infantry", 40 } });
 
                 // Recruitment is turned off so new AI units cannot change the unit count checked
-                // at line 685.
+                // below.
                 context.DEBUG_doRecruitment = false;
 
 

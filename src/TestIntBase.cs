@@ -54,12 +54,12 @@ public class TestIntBase : MonoBehaviour {
 		AssertEqual(unit.GetComponent<UnitBehaviour>().unitInfo.totalUnitStr(), expectedStr, error);
 	}
 
-	protected void AssertEqual(int num, int expected, string error = null) {
-		if (num != expected) {
+	protected void AssertEqual(int actual, int expected, string error = null) {
+		if (actual != expected) {
 			if (error == null) {
 				error = "Assertion Failed";
 			}
-			error += "; Expected " + expected + "; Got: " + num;
+			error += "; Expected " + expected + "; Got: " + actual;
 			Assert(false, error);
 		}
 	}
@@ -255,8 +255,7 @@ public class TestIntBase : MonoBehaviour {
 	}
 	protected GameObject createPlayerUnit(int x, int y, string unitType) {
 		Player player = context.playerManager.getCurrentPlayer();
-		GameObject unit = createUnit(x, y, player, unitType, null);
-		return unit;
+		return createUnit(x, y, player, unitType, null);
 	}
 	protected GameObject createAIUnit(int x, int y, Dictionary<string, int> numbers) {
 		return createUnit(x, y, getAIPlayer(1), null, numbers);
@@ -296,9 +295,7 @@ public class TestIntBase : MonoBehaviour {
 
 	protected GameObject getTownAt(int x, int y) {
 		GameObject tile = context.gridManager.getTileAtPos(x, y);
-		GameObject town = tile.GetComponent<TileBehaviour>().getTown();
-		
-		return town;
+		return tile.GetComponent<TileBehaviour>().getTown();
 	}
 
 	protected void giveTownToPlayer(int x, int y, Player player) {
@@ -331,9 +328,7 @@ public class TestIntBase : MonoBehaviour {
 	protected int revealedTileCount() {
 		int count = 0;
 
-		GameObject tile;
-		foreach(GameObject go in context.gridManager.tiles) {
-			tile = (GameObject) go;
+		foreach(GameObject tile in context.gridManager.tiles) {
 			if (tile.GetComponent<Renderer>().enabled) {
 				count += 1;
 			}
@@ -345,9 +340,7 @@ public class TestIntBase : MonoBehaviour {
 	protected int sightedTileCount() {
 		int count = 0;
 		
-		GameObject tile;
-		foreach(GameObject go in context.gridManager.tiles) {
-			tile = (GameObject) go;
+		foreach(GameObject tile in context.gridManager.tiles) {
 			if (tile.GetComponent<TileBehaviour>().isSightedByCurrentPlayer()) {
 				count += 1;
 			}

@@ -18,9 +18,7 @@ public class TestMapReveal : TestStdIntBase {
 	private void hideMap() {
 		GameConf.instance.mapRevealed = false;
 		
-		GameObject tile;
-		foreach(GameObject go in context.gridManager.tiles) {
-			tile = (GameObject) go;
+		foreach(GameObject tile in context.gridManager.tiles) {
 			foreach(Player player in context.playerManager.players) {
 				tile.GetComponent<TileBehaviour>().hide(player);
 			}

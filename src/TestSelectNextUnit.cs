@@ -258,14 +258,14 @@ public class TestSelectNextUnit : TestStdIntBase
                 // Selecting by click rather than by the button checks that the cycle also starts
                 // from a selection made some other way.
                 clickTile(5, 5);
-                Assert(context.unitManager.unitToMove == unit1.GetComponent<UnitBehaviour>(), "Unit1 not selected");
+                Assert(context.unitManager.unitToMove == unit1, "Unit1 not selected");
                 return true;
             },
             () =>
             { // Destroy unit1
                 // The destroyed unit was the last one selected, so the next press has to go on to
                 // unit2 and not fail on, or select, the removed unit.
-                context.unitManager.markForDestruction(unit1.GetComponent<UnitBehaviour>());
+                context.unitManager.markForDestruction(unit1);
                 return true;
             },
             () =>

@@ -31,7 +31,6 @@ public class TestStdIntBase : TestIntBase
         GameConf.instance.aiPlayers = playerCount;
         context.playerManager.createPlayers();
         // Enable all tiles to avoid problems when clicking on empty tiles and seeing if something is selected
-        GameObject tileObj;
         // Every tile is reset to its starting visibility, so clicks on empty tiles reach selection
         // logic instead of being stopped by hidden tiles.
         var tileArr = context.gridManager.tiles;
@@ -39,8 +38,7 @@ public class TestStdIntBase : TestIntBase
         {
             for (int col = 0; col < tileArr.GetLength(1); col++)
             {
-                tileObj = tileArr[row, col];
-                var tile = tileObj.GetComponent<TileBehaviour>();
+                var tile = tileArr[row, col].GetComponent<TileBehaviour>();
                 tile.initVisibilityState();
             }
         }
@@ -75,14 +73,12 @@ public class TestStdIntBase : TestIntBase
         CustomInput.clearForce();
         RNG.resetFakeRng();
         // Cleanup tiles
-        GameObject tileObj;
         var tileArr = context.gridManager.tiles;
         for (int row = 0; row < tileArr.GetLength(0); row++)
         {
             for (int col = 0; col < tileArr.GetLength(1); col++)
             {
-                tileObj = tileArr[row, col];
-                var tile = tileObj.GetComponent<TileBehaviour>();
+                var tile = tileArr[row, col].GetComponent<TileBehaviour>();
                 tile.show(getPlayer());
                 tile.initVisibilityState();
                 tile.getOverlay().SetActive(false);

@@ -29,7 +29,7 @@ public class SaveLoadTests
             + "|" + string.Join(";", c.townManager.getTownInfoByLoc().Select(p => p.Key + " " + p.Value.ownerNum + p.Value.name + p.Value.population + p.Value.heldFor).OrderBy(s => s));
     }
 
-    // Job 7: empty name shows the error; an existing name asks, No brings the panel back and saves nothing.
+    // Empty name shows the error; an existing name asks, No brings the panel back and saves nothing.
     [Fact]
     public void saveNeedsANameAndAsksBeforeOverwriting()
     {
@@ -46,7 +46,7 @@ public class SaveLoadTests
         Assert.NotEqual(old, File.GetLastWriteTime(dir + "b"));
     }
 
-    // Job 8: the load list from menu and game, newest first; Delete; Cancel; the empty message.
+    // The load list from menu and game, newest first; Delete; Cancel; the empty message.
     [Fact]
     public void loadListsSavesNewestFirstAndDeletes()
     {
@@ -65,7 +65,7 @@ public class SaveLoadTests
         Assert.Contains("LoadGameNameTxt: older", Play.run("click MainMenuBtn\nclick BackBtn\nclick LoadGameBtn\nshow\n"));
     }
 
-    // Job 9: each settings control stores its value and comes back at the next start; the name renames the human in the game.
+    // Each settings control stores its value and comes back at the next start; the name renames the human in the game.
     [Fact]
     public void settingsStoreTheirValuesAndRenameThePlayer()
     {
@@ -90,7 +90,7 @@ public class SaveLoadTests
         EngineLoop.Reset();
     }
 
-    // Job 13: every sound the game plays is in the sound scene; playSounds false silences them.
+    // Every sound the game plays is in the sound scene; playSounds false silences them.
     [Fact]
     public void gameSoundsExistAndCanBeSilenced()
     {
