@@ -90,7 +90,7 @@ public class UnitManager
         // other way.
         if (pos.GetComponent<TileBehaviour>().coord.x > context.MapHeight / 2)
         {
-            newUnit.GetComponent<UnitBehaviour>().flip();
+            unitBehaviour.flip();
         }
 
         // Add unit str text gameobject to unit and fiddle with its pos/other properties
